@@ -174,11 +174,11 @@ namespace Torvoza.Kingshop.Api.Common
             //刷新SessionKey
             if (apiInfoRow.Table.Columns.Contains("SessionKeyExpireTime"))
             {
-                apiInfo.SessionKeyExpireTime = ConvertService.ConvertToDateTime(apiInfoRow["SessionKeyExpireTime"]);
+                apiInfo.SessionKeyExpireTime = ConvertToDateTime(apiInfoRow["SessionKeyExpireTime"]);
             }
             if (apiInfoRow.Table.Columns.Contains("RefreshKeyExpireTime"))
             {
-                apiInfo.RefreshKeyExpireTime = ConvertService.ConvertToDateTime(apiInfoRow["RefreshKeyExpireTime"]);
+                apiInfo.RefreshKeyExpireTime = ConvertToDateTime(apiInfoRow["RefreshKeyExpireTime"]);
             }
             if (apiInfoRow.Table.Columns.Contains("RefreshKey"))
             {
@@ -261,11 +261,11 @@ namespace Torvoza.Kingshop.Api.Common
                     apiInfo.IsCentral = true;
                 }
 
-                // Runs after the hard-coded IDs, so an EPlatform CentralParameter attribute on the
+                // Runs after the hard-coded IDs, so an EKSPlatform CentralParameter attribute on the
                 // same ID overrides the code and central flag set just above.
-                if (Enum.IsDefined(typeof(EPlatform), apiInfo.PlatformID))
+                if (Enum.IsDefined(typeof(CommonGlobal.EKSPlatform), apiInfo.PlatformID))
                 {
-                    var ePlatform = (EPlatform)apiInfo.PlatformID;
+                    var ePlatform = (CommonGlobal.EKSPlatform)apiInfo.PlatformID;
                     var parameter = ePlatform.GetEnumAttribute<CentralParameterAttribute>();
                     if (parameter != null)
                     {
@@ -405,6 +405,8 @@ namespace Torvoza.Kingshop.Api.Common
             var p_url = url + "?" + URLParams;
             var req = GetWebRequest(p_url, "POST");
             req.ContentType = "application/x-www-form-urlencoded";
+            // The empty body is declared, since not every runtime sends Content-Length: 0 itself.
+            req.ContentLength = 0;
 
             var rsp = (HttpWebResponse)req.GetResponse();
             // GetEncoding throws if the response declares an empty or unknown charset.
@@ -668,8 +670,8 @@ namespace Torvoza.Kingshop.Api.Common
                 apiInfo.AppKey = apiInfoRow["AppKey"].ToString();
                 apiInfo.AppSecret = apiInfoRow["AppSecret"].ToString();
                 apiInfo.SessionKey = apiInfoRow["SessionKey"].ToString();
-                apiInfo.SessionKeyExpireTime = ConvertService.ConvertToDateTime(apiInfoRow["SessionKeyExpireTime"]);
-                apiInfo.RefreshKeyExpireTime = ConvertService.ConvertToDateTime(apiInfoRow["RefreshKeyExpireTime"]);
+                apiInfo.SessionKeyExpireTime = ConvertToDateTime(apiInfoRow["SessionKeyExpireTime"]);
+                apiInfo.RefreshKeyExpireTime = ConvertToDateTime(apiInfoRow["RefreshKeyExpireTime"]);
                 apiInfo.RefreshKey = apiInfoRow["RefreshKey"].ToString();
             }
             return apiInfo;
