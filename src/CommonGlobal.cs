@@ -17,6 +17,11 @@ namespace Torvoza.Kingshop.Api
         /// </summary>
         private static Dictionary<string, int> _stockProgressDic;
 
+        /// <summary>
+        /// 导出任务与前台轮询会同时读写字典，所有访问都在此锁内进行
+        /// </summary>
+        private static readonly object _stockProgressLock = new object();
+
         public static AccessToken CentralAccessToken { get; set; }
 
         public static int GetStockProgressDic(string guid)
@@ -24,8 +29,11 @@ namespace Torvoza.Kingshop.Api
             int progress = 0;
             // A missing dictionary, an empty one and an unknown guid all read as progress 0, so a
             // poller cannot tell "not started" from "never registered".
-            if (_stockProgressDic == null || _stockProgressDic.Count <= 0) return progress;
-            _stockProgressDic.TryGetValue(guid, out progress);
+            lock (_stockProgressLock)
+            {
+                if (_stockProgressDic == null || _stockProgressDic.Count <= 0) return progress;
+                _stockProgressDic.TryGetValue(guid, out progress);
+            }
 
             return progress;
         }
@@ -36,22 +44,25 @@ namespace Torvoza.Kingshop.Api
         /// </summary>
         public static void AddOrUpdateStockProgressDic(string guid, int Count)//为字典添加一个key和进度,或者更新导出进度
         {
-            if (_stockProgressDic == null)
+            lock (_stockProgressLock)
             {
-                _stockProgressDic = new Dictionary<string, int>
-                                        {
-                                            {guid, Count}
-                                        };
-            }
-            else
-            {
-                if (_stockProgressDic.ContainsKey(guid))
+                if (_stockProgressDic == null)
                 {
-                    _stockProgressDic[guid] = Count;
+                    _stockProgressDic = new Dictionary<string, int>
+                                            {
+                                                {guid, Count}
+                                            };
                 }
                 else
                 {
-                    _stockProgressDic.Add(guid, Count);
+                    if (_stockProgressDic.ContainsKey(guid))
+                    {
+                        _stockProgressDic[guid] = Count;
+                    }
+                    else
+                    {
+                        _stockProgressDic.Add(guid, Count);
+                    }
                 }
             }
         }
@@ -62,8 +73,11 @@ namespace Torvoza.Kingshop.Api
         /// </summary>
         public static void RemoveStockProgressDic(string guid)//前台获得导出结果后会调用此方法，避免字典越来越大
         {
-            if (_stockProgressDic == null || _stockProgressDic.Count <= 0) return;
-            _stockProgressDic.Remove(guid);
+            lock (_stockProgressLock)
+            {
+                if (_stockProgressDic == null || _stockProgressDic.Count <= 0) return;
+                _stockProgressDic.Remove(guid);
+            }
         }
 
         private static string _jdSendGoodsName;

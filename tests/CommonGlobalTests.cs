@@ -1,5 +1,8 @@
 namespace Torvoza.Kingshop.Api.Tests
 {
+    using System;
+    using System.Linq;
+    using System.Threading.Tasks;
     using Torvoza.Common.Dal;
     using Xunit;
 
@@ -20,6 +23,23 @@ namespace Torvoza.Kingshop.Api.Tests
             CommonGlobal.RemoveStockProgressDic("g1");
             Assert.Equal(0, CommonGlobal.GetStockProgressDic("g1"));
             Assert.Equal(20, CommonGlobal.GetStockProgressDic("g2"));
+        }
+
+        [Fact]
+        public void TracksProgressFromManyTasksAtOnce()
+        {
+            string[] guids = Enumerable.Range(0, 20000).Select(i => "task" + i).ToArray();
+
+            Task run = Task.Run(() => Parallel.ForEach(guids, guid =>
+            {
+                CommonGlobal.AddOrUpdateStockProgressDic(guid, 50);
+                CommonGlobal.GetStockProgressDic(guid);
+            }));
+            Assert.True(run.Wait(TimeSpan.FromSeconds(30)));
+
+            Assert.All(guids, guid => Assert.Equal(50, CommonGlobal.GetStockProgressDic(guid)));
+            Parallel.ForEach(guids, CommonGlobal.RemoveStockProgressDic);
+            Assert.All(guids, guid => Assert.Equal(0, CommonGlobal.GetStockProgressDic(guid)));
         }
 
         [Fact]

@@ -25,9 +25,9 @@ namespace Torvoza.Kingshop.Api.Tests
         [Fact]
         public void SignsSortedParametersWithTheSecret()
         {
-            string sign = Common.GetSign(new Dictionary<string, string> { { "b", "2" }, { "a", "1" }, { "", "x" } }, "s");
+            string sign = Common.GetSign(new Dictionary<string, string> { { "b", "2" }, { "a", "1" }, { "B", "3" }, { "", "x" } }, "s");
 
-            byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("sa1b2s"));
+            byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes("sB3a1b2s"));
             Assert.Equal(string.Concat(hash.Select(b => b.ToString("X2"))), sign);
         }
 

@@ -34,19 +34,20 @@ namespace Torvoza.Kingshop.Api.Tests
         {
             using (var server = new TestServer(n => (200, "已收到")))
             {
-                string result = new Common().DoPost(server.Url + "api", new Dictionary<string, string> { { "a", "1" }, { "b", "2" } });
+                string result = new Common().DoPost(server.Url + "api", new Dictionary<string, string> { { "a", "1" }, { "b", "x y&z" } });
 
                 Assert.Equal("已收到", result);
-                Assert.Equal(new[] { "POST /api?a=1&b=2 " }, server.Requests);
+                Assert.Equal(new[] { "POST /api?a=1&b=x+y%26z " }, server.Requests);
             }
         }
 
         [Fact]
-        public void DownloadsAUrlsText()
+        public void DownloadsAnImagesBytes()
         {
-            using (var server = new TestServer(n => (200, "图片")))
+            byte[] png = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0xFF, 0x00 };
+            using (var server = new TestServer(n => (200, "")) { Bytes = png })
             {
-                Assert.Equal("图片", Common.DownImage(server.Url + "img.png"));
+                Assert.Equal(png, Common.DownImage(server.Url + "img.png"));
                 Assert.Equal(new[] { "GET /img.png " }, server.Requests);
             }
         }

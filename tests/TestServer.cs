@@ -10,7 +10,8 @@ namespace Torvoza.Kingshop.Api.Tests
 
     /// <summary>
     /// An HttpListener on 127.0.0.1 that answers each request with the status and UTF-8 text
-    /// that the handler returns for it, and keeps each request's method, URL and body.
+    /// that the handler returns for it, or with Bytes when they are set, and keeps each
+    /// request's method, URL and body.
     /// </summary>
     internal sealed class TestServer : IDisposable
     {
@@ -31,6 +32,8 @@ namespace Torvoza.Kingshop.Api.Tests
 
         public List<string> Requests { get; } = new List<string>();
 
+        public byte[] Bytes { get; set; }
+
         private void Serve(Func<int, (int status, string text)> handler)
         {
             try
@@ -43,7 +46,7 @@ namespace Torvoza.Kingshop.Api.Tests
                         Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery + " " + reader.ReadToEnd());
                     }
                     var (status, text) = handler(Requests.Count);
-                    byte[] body = Encoding.UTF8.GetBytes(text);
+                    byte[] body = Bytes ?? Encoding.UTF8.GetBytes(text);
                     context.Response.StatusCode = status;
                     context.Response.ContentType = "text/plain; charset=utf-8";
                     context.Response.OutputStream.Write(body, 0, body.Length);

@@ -297,7 +297,7 @@ namespace Torvoza.Kingshop.Api.Common
         {
             // Signing needs keys in ordinal sorted order. Empty keys are skipped, and the secret
             // wraps both ends, e.g. secret+"a1b2"+secret.
-            IDictionary<string, string> sortedData = new SortedDictionary<string, string>(data);
+            IDictionary<string, string> sortedData = new SortedDictionary<string, string>(data, StringComparer.Ordinal);
             IEnumerator<KeyValuePair<string, string>> iterator = sortedData.GetEnumerator();
             var stringBuilder = new StringBuilder(secret ?? string.Empty);
             while (iterator.MoveNext())
@@ -389,14 +389,14 @@ namespace Torvoza.Kingshop.Api.Common
 
             int CurrentIndex = 0;
             string URLParams = "";
-            // Neither keys nor values are encoded, and the parameters go in the query string with
-            // no request body.
+            // Only values are URL-encoded; keys go out as given. The parameters go in the query
+            // string with no request body.
             while (iterator.MoveNext())
             {
                 if (CurrentIndex == 0)
-                    URLParams = URLParams + iterator.Current.Key + "=" + iterator.Current.Value;
+                    URLParams = URLParams + iterator.Current.Key + "=" + HttpUtility.UrlEncode(iterator.Current.Value);
                 else
-                    URLParams = URLParams + "&" + iterator.Current.Key + "=" + iterator.Current.Value;
+                    URLParams = URLParams + "&" + iterator.Current.Key + "=" + HttpUtility.UrlEncode(iterator.Current.Value);
 
                 CurrentIndex++;
             }
@@ -409,8 +409,18 @@ namespace Torvoza.Kingshop.Api.Common
             req.ContentLength = 0;
 
             var rsp = (HttpWebResponse)req.GetResponse();
-            // GetEncoding throws if the response declares an empty or unknown charset.
-            Encoding encoding = Encoding.GetEncoding(rsp.CharacterSet);
+            // GetEncoding throws if the response declares an empty or unknown charset; the
+            // response is closed before that is rethrown.
+            Encoding encoding;
+            try
+            {
+                encoding = Encoding.GetEncoding(rsp.CharacterSet);
+            }
+            catch
+            {
+                rsp.Close();
+                throw;
+            }
             return GetResponseAsString(rsp, encoding);
         }
 
@@ -462,14 +472,18 @@ namespace Torvoza.Kingshop.Api.Common
         /// </summary>
         /// <param name="url">图片地址</param>
         /// <returns>返回数据流</returns>
-        public static string DownImage(string url)
+        public static byte[] DownImage(string url)
         {
             var req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = "GET";
 
             //显示响应
-            var rsp = (HttpWebResponse)req.GetResponse();
-            return GetResponseAsString(rsp, Encoding.UTF8);
+            using (var rsp = (HttpWebResponse)req.GetResponse())
+            using (var stream = new MemoryStream())
+            {
+                rsp.GetResponseStream().CopyTo(stream);
+                return stream.ToArray();
+            }
         }
 
         /// <summary>
