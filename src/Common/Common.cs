@@ -108,8 +108,8 @@ namespace Torvoza.Kingshop.Api.Common
             // For example "1700000000" becomes 17000000000000000 ticks, which is 1700000000
             // seconds. A 13-digit millisecond value pads the same way, and input longer than 17
             // digits is not scaled down.
-            long tricks_1970 = long.Parse(value.PadRight(17, '0'));
-            TimeSpan toNow = new TimeSpan(tricks_1970);
+            long ticks_1970 = long.Parse(value.PadRight(17, '0'));
+            TimeSpan toNow = new TimeSpan(ticks_1970);
             DateTime result = dt_1970.Add(toNow);
             return result;
         }
