@@ -110,8 +110,7 @@ namespace Torvoza.Kingshop.Api.Common
             // digits is not scaled down.
             long ticks_1970 = long.Parse(value.PadRight(17, '0'));
             TimeSpan toNow = new TimeSpan(ticks_1970);
-            DateTime result = dt_1970.Add(toNow);
-            return result;
+            return dt_1970.Add(toNow);
         }
 
         /// <summary>
@@ -137,8 +136,7 @@ namespace Torvoza.Kingshop.Api.Common
             TimeSpan ts = (time.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, 0));
             // Millisecond mode keeps sub-second precision, e.g. 1.5 s gives 1500. Seconds mode
             // rounds the same value to 2.
-            long temp = Convert.ToInt64(isMinseconds ? ts.TotalMilliseconds : ts.TotalSeconds);
-            return temp;
+            return Convert.ToInt64(isMinseconds ? ts.TotalMilliseconds : ts.TotalSeconds);
         }
         #endregion
 
@@ -665,8 +663,7 @@ namespace Torvoza.Kingshop.Api.Common
             // Marks every row whose EOrderID matches, so duplicate order rows are all flagged.
             foreach (var item in request.trace_list)
             {
-                var vItem = item;
-                dtNewOrder.AsEnumerable().Where(r => ConvertService.ConvertToString(r["EOrderID"]).Equals(vItem.order_id, StringComparison.InvariantCultureIgnoreCase))
+                dtNewOrder.AsEnumerable().Where(r => ConvertService.ConvertToString(r["EOrderID"]).Equals(item.order_id, StringComparison.InvariantCultureIgnoreCase))
                                     .ToList()
                                     .ForEach(a => a["SendSuccess"] = 1);
             }
