@@ -238,7 +238,7 @@ namespace Torvoza.Kingshop.Api.Common
                     apiInfo.PlatformCode = "yike";
                     apiInfo.IsCentral = true;
                 }
-                if (apiInfo.PlatformID == 38)
+                if (apiInfo.PlatformID == (int)CommonGlobal.EKSPlatform.得物)
                 {
                     apiInfo.PlatformCode = "dewu";
                     apiInfo.IsCentral = true;
